@@ -1147,7 +1147,7 @@ public class LevelEditor : MonoBehaviour
 
 			if (File.Exists(Application.streamingAssetsPath + "/playtest/PlayTest/level.json")) {
 				OnLoadLevel("PlayTest", "playtest");
-				currentLevelName = TalriNix.instance.GetString("CurrentLevelName");
+				currentLevelName = PHreferences.instance.GetString("CurrentLevelName");
 				levelSaveNameField.text = currentLevelName;
 			}
 
@@ -1494,7 +1494,7 @@ public class LevelEditor : MonoBehaviour
 	{
 
 		OnSaveLevel("PlayTest", "This is playtest", "playtest");
-		TalriNix.instance.SetString("CurrentLevelName", currentLevelName);
+		PHreferences.instance.SetString("CurrentLevelName", currentLevelName);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("mainmenu");
 	}
 
@@ -1581,7 +1581,7 @@ public class LevelEditor : MonoBehaviour
 			OnShowMessageBox("Please put the SpawPoint in the level first to Play Test.");
 		} else {
 			OnSaveLevel("PlayTest", "This is playtest", "playtest");
-			TalriNix.instance.SetString("CurrentLevelName", currentLevelName);
+			PHreferences.instance.SetString("CurrentLevelName", currentLevelName);
 			SceneManager.LoadScene("level_playtest");
 		}
 	}
@@ -1627,7 +1627,7 @@ public class LevelEditor : MonoBehaviour
 		levelSaveItemIDField.text = "";
 
 		OnSaveLevel("PlayTest", "This is playtest", "playtest");
-		TalriNix.instance.SetString("CurrentLevelName", currentLevelName);
+		PHreferences.instance.SetString("CurrentLevelName", currentLevelName);
 	}
 
 	public void OnClearLevelPH()
