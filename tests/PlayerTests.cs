@@ -56,6 +56,7 @@ public class PlayerTests : GameTest
         Do("2 Space");
         Assert.True(Body.velocity.y < 0);
         Player.playerManager.wallJumpEnabled = true;
+        Do("1");
         float falling = Body.velocity.y;
         Do("2 Space");
         Assert.True(Body.velocity.x > 2 && Body.velocity.y > falling + 6);
