@@ -79,7 +79,11 @@ namespace DG.Tweening
                 if (!tweens.Contains(tween)) continue;
                 if (tween.target is UnityEngine.Object o && o == null) tweens.Remove(tween);
                 else if (tween.elapsed < 0) tween.elapsed = 0;
-                else if (tween.Advance(dt)) tweens.Remove(tween);
+                else
+                {
+                    try { if (tween.Advance(dt)) tweens.Remove(tween); }
+                    catch (Exception e) { EngineHost.Log(e, "tween"); tweens.Remove(tween); }
+                }
             }
         }
 

@@ -56,7 +56,7 @@ namespace UnityEngine
         public static void LoadFirstScene(string name)
         {
             SceneManager.activeScene = new Scene { name = name };
-            Build(scenes[name]);
+            if (scenes.TryGetValue(name, out Action build)) Build(build);
             SceneActivated?.Invoke(name);
         }
 
@@ -102,9 +102,15 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                errors.Add(e.InnerException);
-                Console.Error.WriteLine(message + " on " + mb.name + ": " + e.InnerException);
+                Log(e.InnerException, message + " on " + mb.name);
             }
+        }
+
+        /// <summary>Logs a script's exception and goes on, as the engine does.</summary>
+        internal static void Log(Exception e, string where)
+        {
+            errors.Add(e);
+            Console.Error.WriteLine(where + ": " + e);
         }
 
         static IEnumerable<MonoBehaviour> Live(Func<MonoBehaviour, bool> also)
@@ -181,7 +187,10 @@ namespace UnityEngine
 
         internal void Step()
         {
-            if (!routine.MoveNext()) { owner.coroutines.Remove(this); return; }
+            bool more;
+            try { more = routine.MoveNext(); }
+            catch (Exception e) { EngineHost.Log(e, "coroutine on " + owner.name); more = false; }
+            if (!more) { owner.coroutines.Remove(this); return; }
             resumeFrame = EngineHost.frame + 1;
             resumeTime = EngineHost.frame * (double)EngineHost.Step + ((routine.Current as WaitForSeconds)?.seconds ?? 0);
         }

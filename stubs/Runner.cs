@@ -64,7 +64,7 @@ namespace UnityEngine
                 Input.mouseButton = -1;
                 return true;
             }
-            if (words.Length < 2) return false;
+            if (words.Length < 2 || !new[] { "click", "type", "call" }.Contains(words[0])) return false;
             GameObject target = GameObject.Find(words[1]);
             if (target == null) { output.WriteLine("no active object " + words[1]); return true; }
             switch (words[0])
@@ -72,12 +72,12 @@ namespace UnityEngine
                 case "click":
                     Button button = target.GetComponent<Button>();
                     if (button == null || !button.interactable) output.WriteLine("no clickable button on " + words[1]);
-                    else button.onClick.Invoke();
+                    else Event(button.onClick.Invoke, "click " + words[1]);
                     return true;
                 case "type":
                     string text = string.Join(" ", words.Skip(2));
                     if (target.GetComponent<InputField>() is InputField field) field.text = text;
-                    else if (target.GetComponent<Dropdown>() is Dropdown dropdown) dropdown.value = dropdown.options.FindIndex(o => o.text == text);
+                    else if (target.GetComponent<Dropdown>() is Dropdown dropdown && dropdown.options.Exists(o => o.text == text)) dropdown.value = dropdown.options.FindIndex(o => o.text == text);
                     else return false;
                     return true;
                 case "call":
@@ -96,11 +96,21 @@ namespace UnityEngine
                 object[] values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum
                     ? Enum.Parse(p.ParameterType, args[i])
                     : Convert.ChangeType(args[i], p.ParameterType, Invariant)).ToArray();
-                object result = method.Invoke(c, values);
-                if (method.ReturnType != typeof(void)) output.WriteLine(methodName + ": " + Convert.ToString(result, Invariant));
+                Event(() =>
+                {
+                    object result = method.Invoke(c, values);
+                    if (method.ReturnType != typeof(void)) output.WriteLine(methodName + ": " + Convert.ToString(result, Invariant));
+                }, "call " + methodName);
                 return true;
             }
             return false;
+        }
+
+        /// <summary>Runs a UI event; a script's exception is logged and play goes on.</summary>
+        static void Event(Action action, string where)
+        {
+            try { action(); }
+            catch (Exception e) { EngineHost.Log(e is TargetInvocationException ? e.InnerException : e, where); }
         }
 
         /// <summary>Active, and not inside a panel scaled to nothing.</summary>

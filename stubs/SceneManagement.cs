@@ -36,6 +36,13 @@ namespace UnityEngine.SceneManagement
         /// <summary>The scene changes at the end of the frame, as in the engine.</summary>
         public static void LoadScene(string sceneName) { EngineHost.pendingScene = sceneName; }
 
-        internal static void RaiseLoaded() { sceneLoaded?.Invoke(activeScene, LoadSceneMode.Single); }
+        internal static void RaiseLoaded()
+        {
+            foreach (Events.UnityAction<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                try { handler(activeScene, LoadSceneMode.Single); }
+                catch (System.Exception e) { EngineHost.Log(e, "sceneLoaded"); }
+            }
+        }
     }
 }

@@ -175,15 +175,9 @@ public class LevelTests : GameTest
         Do("1");
         Assert.True(copy.GetComponent<InGameMenus>() == null);
         Assert.Same(menus, InGameMenus.instance);
-        Do("call LevelSelectManager BackToMainMenu");
-        SceneManagerLoad("level_select");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("level_select");
+        Do("1");
         Assert.Same(menus, InGameMenus.instance);
         Assert.True(LeaderboardManager.instance == null);
-    }
-
-    static void SceneManagerLoad(string scene)
-    {
-        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-        EngineHost.Frame();
     }
 }
