@@ -15,7 +15,7 @@ namespace DG.Tweening
 
     public enum Ease { OutQuad, Linear }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, WorldAxisAdd }
 
     public class Tween
     {
@@ -114,7 +114,7 @@ namespace DG.Tweening
         public static Tweener DOLocalRotate(this Transform transform, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             Vector3 start = transform.rotation.eulerAngles;
-            Vector3 end = mode == RotateMode.WorldAxisAdd || mode == RotateMode.LocalAxisAdd ? start + endValue : endValue;
+            Vector3 end = mode == RotateMode.WorldAxisAdd ? start + endValue : endValue;
             return DOTween.Add(new Tweener(), transform, duration, t => transform.rotation = Quaternion.Euler(t >= 1 ? end : start + (end - start) * t));
         }
 

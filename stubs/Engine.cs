@@ -222,7 +222,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
     }
 }

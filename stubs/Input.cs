@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Space, C, X, Z, LeftArrow, RightArrow, UpArrow, DownArrow, Escape, Return, JoystickButton0, JoystickButton1, JoystickButton2, JoystickButton3 }
+    public enum KeyCode { None, Space, C, X, LeftArrow, RightArrow, UpArrow, DownArrow, JoystickButton0, JoystickButton1, JoystickButton2 }
 
     public static class Input
     {

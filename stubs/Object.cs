@@ -42,12 +42,6 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            Transform t = (original as GameObject ?? (original as Component).gameObject).transform;
-            return Instantiate(original, t.position, t.rotation);
-        }
-
         /// <summary>Destroys the object at the end of the frame.</summary>
         public static void Destroy(Object obj) { if (obj != null) EngineHost.destroyQueue.Add(obj); }
 
@@ -202,7 +196,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } }
 
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
