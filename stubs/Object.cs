@@ -129,8 +129,7 @@ namespace UnityEngine
         {
             if (value == activeSelfFlag) return;
             bool was = activeInHierarchy;
-            List<GameObject> affected = Tree().Where(g => g.activeInHierarchy == was).ToList();
-            if (was) foreach (GameObject g in affected) EngineHost.Disable(g);
+            if (was) foreach (GameObject g in Tree().Where(g => g.activeInHierarchy).ToList()) EngineHost.Disable(g);
             activeSelfFlag = value;
             if (!was && activeInHierarchy) EngineHost.Awaken(Tree().Where(g => g.activeInHierarchy));
         }
