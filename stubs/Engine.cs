@@ -58,6 +58,7 @@ namespace UnityEngine
             SceneManager.activeScene = new Scene { name = name };
             if (scenes.TryGetValue(name, out Action build)) Build(build);
             SceneActivated?.Invoke(name);
+            SceneManager.RaiseLoaded();
         }
 
         internal static void Awaken(IEnumerable<GameObject> gameObjects, Component only = null)

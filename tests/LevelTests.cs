@@ -91,6 +91,7 @@ public class LevelTests : GameTest
     public void ASceneLoadClosesTheMenusAndALevelPlaysHalfASecondLater()
     {
         Open("level3");
+        Do("30");
         Messenger.Broadcast("show options", GameManager.GameState.INGAME_OPTIONS);
         Options.howtoplayDialog.SetActive(true);
         Options.controllerDialog.SetActive(true);
