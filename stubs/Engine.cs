@@ -43,11 +43,10 @@ namespace UnityEngine
         public static void Build(Action build)
         {
             building = new List<GameObject>();
-            int first = objects.Count;
             try { build(); }
             finally
             {
-                List<GameObject> made = building.Concat(objects.Skip(first)).Distinct().ToList();
+                List<GameObject> made = building.Distinct().ToList();
                 building = null;
                 Awaken(made);
             }

@@ -11,9 +11,9 @@ namespace UnityEngine
     public static class Input
     {
         /// <summary>What the device holds for the coming frames.</summary>
-        public static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        public static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        public static int mouseButton = -1;
+        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        internal static int mouseButton = -1;
         public static Vector3 mousePosition;
         static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
 
@@ -23,7 +23,7 @@ namespace UnityEngine
             now = new HashSet<KeyCode>(held);
         }
 
-        public static void Release()
+        internal static void Release()
         {
             held.Clear();
             axes.Clear();

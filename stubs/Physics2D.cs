@@ -68,8 +68,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public float distance;
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
@@ -139,24 +137,24 @@ namespace UnityEngine
         {
             if (target.destroyed) return;
             foreach (MonoBehaviour mb in target.gameObject.components.OfType<MonoBehaviour>().ToList())
-                if (mb.enabled && !mb.destroyed) EngineHost.Send(mb, message, argument);
+                if (!mb.destroyed) EngineHost.Send(mb, message, argument);
         }
 
         /// <summary>The first enabled solid box the segment from start to end touches.</summary>
         public static RaycastHit2D Linecast(Vector2 start, Vector2 end)
         {
-            var best = new RaycastHit2D { distance = float.MaxValue };
+            var best = new RaycastHit2D();
+            float nearest = float.MaxValue;
             Vector2 d = end - start;
             foreach (Collider2D c in Colliders().Where(c => !c.isTrigger))
             {
                 var (min, max) = c.Box;
                 float t0 = 0, t1 = 1;
-                if (!Clip(start.x, d.x, min.x, max.x, ref t0, ref t1) || !Clip(start.y, d.y, min.y, max.y, ref t0, ref t1)) continue;
-                Vector2 point = start + d * t0;
-                float distance = (float)Math.Sqrt((point.x - start.x) * (point.x - start.x) + (point.y - start.y) * (point.y - start.y));
-                if (distance < best.distance) best = new RaycastHit2D { collider = c, point = point, distance = distance };
+                if (!Clip(start.x, d.x, min.x, max.x, ref t0, ref t1) || !Clip(start.y, d.y, min.y, max.y, ref t0, ref t1) || t0 >= nearest) continue;
+                nearest = t0;
+                best.collider = c;
             }
-            return best.collider == null ? new RaycastHit2D() : best;
+            return best;
         }
 
         static bool Clip(float s, float d, float min, float max, ref float t0, ref float t1)

@@ -77,7 +77,7 @@ namespace UnityEngine
                 case "type":
                     string text = string.Join(" ", words.Skip(2));
                     if (target.GetComponent<InputField>() is InputField field) field.text = text;
-                    else if (target.GetComponent<Dropdown>() is Dropdown dropdown && dropdown.options.Exists(o => o.text == text)) dropdown.value = dropdown.options.FindIndex(o => o.text == text);
+                    else if (target.GetComponent<Dropdown>() is Dropdown dropdown && dropdown.options.FindIndex(o => o.text == text) is int index && index >= 0) dropdown.value = index;
                     else return false;
                     return true;
                 case "call":
