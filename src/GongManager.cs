@@ -154,7 +154,7 @@ public class GongManager : MonoBehaviour
     public int GetPoints(){
         int total = 0;
 
-        for(int i = 1; i <= 15; i++){
+        for(int i = 1; i <= 60; i++){
             total = total + PHreferences.instance.GetInt("level" + i + "score");
         }
 

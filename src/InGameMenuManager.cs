@@ -30,8 +30,6 @@ public class InGameMenuManager : MonoBehaviour
 
         Messenger.AddListener("close options", OptionsHide);
         Messenger.MarkAsPermanent("close options");
-
-        SceneManager.sceneLoaded += StartInGameMenuManager;
     }
 
     void OnDisable(){
@@ -46,6 +44,9 @@ public class InGameMenuManager : MonoBehaviour
     void Start()
     {
         StartInGameMenuManager(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+
+        // Joined only now, as the first scene's sceneLoaded comes before Start.
+        SceneManager.sceneLoaded += StartInGameMenuManager;
     }
 
     // Update is called once per frame

@@ -101,22 +101,22 @@ public class Localization : MonoBehaviour
 
 		//Write data
 		for (int i = 0; i < translationItem.Length; i++){//CSV is comma separated "" is needed around the string variables, but we also need to escape those "" too.
-			// The key is written bare and each translation is wrapped in double quotes; the values
-			// are written as they are.
-			csvText += translationItem[i].trKey +",\"" +
-			translationItem[i].enTranslation +"\",\"" +
-			translationItem[i].deTranslation +"\",\"" +
-			translationItem[i].esTranslation +"\",\"" +
-			translationItem[i].ptTranslation +"\",\"" +
-			translationItem[i].itTranslation +"\",\"" +
-			translationItem[i].frTranslation +"\",\"" +
-			translationItem[i].ruTranslation +"\",\"" +
-			translationItem[i].plTranslation +"\",\"" +
-			translationItem[i].jpTranslation +"\",\"" +
-			translationItem[i].cnTranslation +"\",\"" +
-			translationItem[i].tcnTranslation +"\",\"" +
-			translationItem[i].rsTranslation +"\",\"" +
-			translationItem[i].krTranslation +"\"\n";
+			// The key and each translation are wrapped in double quotes, and a quote inside one is
+			// written twice.
+			csvText += "\"" + translationItem[i].trKey.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].enTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].deTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].esTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].ptTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].itTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].frTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].ruTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].plTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].jpTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].cnTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].tcnTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].rsTranslation.Replace("\"", "\"\"") +"\",\"" +
+			translationItem[i].krTranslation.Replace("\"", "\"\"") +"\"\n";
 		}
 
 		// Overwrites the whole file in UTF-8; in the editor, Application.dataPath points into the

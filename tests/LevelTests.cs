@@ -38,7 +38,7 @@ public class LevelTests : GameTest
         Assert.Equal(0, Prefs.GetInt("level61"));
         Assert.Equal(999999, Prefs.GetInt("level60score"));
         Assert.Equal(12, Prefs.GetInt("level60time"));
-        Assert.Contains("text best_time: 1.2\ntext level_score: " + 1000000 / Game.levelTime + "\ntext total_score: 5\n", Show());
+        Assert.Contains("text best_time: 1.2\ntext level_score: " + 1000000 / Game.levelTime + "\ntext total_score: 1000004\n", Show());
     }
 
     [Fact]
@@ -123,7 +123,9 @@ public class LevelTests : GameTest
     public void ADeathRecordsAnEchoThatARetryPlacesAndAnotherLevelForgets()
     {
         Open("level3");
-        Do("80", "60 LeftArrow");
+        Do("80");
+        Assert.NotEqual("level3", DeathEchoManager.instance.previousLevel);
+        Do("60 LeftArrow");
         Vector3 died = DeathEchoManager.instance.deathEchoLocations.Single();
         Do("175");
         Assert.Equal(2, screen.ToString().Split("scene: level3").Length - 1);

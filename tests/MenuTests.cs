@@ -73,8 +73,9 @@ public class MenuTests : GameTest
     {
         Open("mainmenu");
         var localization = Get<Localization>("LocalizationManager");
-        localization.translationItem = new[] { Row("play"), Row("quit"), Row("play") };
+        localization.translationItem = new[] { Row("play"), Row("quit"), Row("play"), Row("yes, quit") };
         localization.translationItem[2].deTranslation = "Spielen";
+        localization.translationItem[3].frTranslation = "\"Oui\", quitter";
         Assert.Equal("Spielen", localization.GetString("de", "play"));
         Assert.Equal("tcn quit, too", localization.GetString("tcn", "quit"));
         Assert.Equal("", localization.GetString("xx", "quit"));
