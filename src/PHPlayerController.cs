@@ -856,7 +856,7 @@ public class PHPlayerController : MonoBehaviour
         {
             // Blood particles spawn even when the player is already dead; only the hurt sound
             // checks playerAlive.
-            GameObject respawnParticleGO = Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
+            Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
             if (playerAlive)
             {
                 PlayHurtSfx();
@@ -873,7 +873,7 @@ public class PHPlayerController : MonoBehaviour
         //If the player touch the acid the player playerHealth decrease
         if (other.gameObject.name.Contains("acid"))
         {
-            GameObject respawnParticleGO = Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
+            Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
             // Acid, lava and the snake share PlayAcidSfx and its once-per-life flag, so only the
             // first of them in a life plays the sound.
             PlayAcidSfx();
@@ -891,7 +891,7 @@ public class PHPlayerController : MonoBehaviour
         #region Lava
         if (other.gameObject.name.Contains("lava"))
         {
-            GameObject respawnParticleGO = Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
+            Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
             PlayAcidSfx();
 
             if (playerAlive)
@@ -907,7 +907,7 @@ public class PHPlayerController : MonoBehaviour
         #region Check for transform with the tag EnemyWeapon
         if (other.gameObject.tag == "EnemyWeapon")
         {
-            GameObject respawnParticleGO = Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
+            Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
             if (playerAlive)
             {
                 PlayHurtSfx();
@@ -931,7 +931,7 @@ public class PHPlayerController : MonoBehaviour
         #region snake
         if (other.gameObject.name.Contains("snake"))
         {
-            GameObject respawnParticleGO = Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
+            Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
             PlayAcidSfx();
             if (playerAlive)
             {
@@ -972,7 +972,7 @@ public class PHPlayerController : MonoBehaviour
             if (other.gameObject.name == "water_top")
             {
                 // The splash spawns at the player's x, one unit below the surface object's y.
-                GameObject waterParticle = Instantiate(Resources.Load<GameObject>("water_particle"), new Vector3(transform.position.x, other.transform.position.y - 1f, transform.position.z), transform.rotation);
+                Instantiate(Resources.Load<GameObject>("water_particle"), new Vector3(transform.position.x, other.transform.position.y - 1f, transform.position.z), transform.rotation);
                 inWaterTop = true;
 
                 StartCoroutine(PlayWaterSfx()); 
@@ -1030,7 +1030,7 @@ public class PHPlayerController : MonoBehaviour
         // Same damage path as the trigger version, for enemy weapons that use solid colliders.
         if (other.gameObject.tag == "EnemyWeapon")
         {
-            GameObject respawnParticleGO = Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
+            Instantiate(Resources.Load<GameObject>("blood_hit_particle"), transform.position, transform.rotation);
             if (playerAlive)
             {
                 PlayHurtSfx();
@@ -1120,9 +1120,9 @@ public class PHPlayerController : MonoBehaviour
 
         // Every sound spawns its own sfx_player prefab at the player's position and passes a clip
         // name to OnSFXPlay.
-        GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+        GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
             transform.position, Quaternion.identity);
-        npcGO.GetComponent<SFX_Player>().OnSFXPlay("jump1");
+        sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("jump1");
     }
 
     #endregion
@@ -1131,9 +1131,9 @@ public class PHPlayerController : MonoBehaviour
 
     public void PlayWeaponSfx()
     {
-        GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+        GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
             transform.position, Quaternion.identity);
-        npcGO.GetComponent<SFX_Player>().OnSFXPlay("swoosh");
+        sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("swoosh");
     }
 
     #endregion
@@ -1145,9 +1145,9 @@ public class PHPlayerController : MonoBehaviour
         // Plays once per life, because acidPlayed is reset only in SpawnPlayer.
         if (!acidPlayed)
         {
-            GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+            GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
                 transform.position, Quaternion.identity);
-            npcGO.GetComponent<SFX_Player>().OnSFXPlay("acid_dissolve");
+            sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("acid_dissolve");
 
             acidPlayed = true;
         }
@@ -1162,9 +1162,9 @@ public class PHPlayerController : MonoBehaviour
         // Plays once per life, because stabPlayed is reset only in SpawnPlayer.
         if (!stabPlayed)
         {
-            GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+            GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
             transform.position, Quaternion.identity);
-            npcGO.GetComponent<SFX_Player>().OnSFXPlay("spike_stab");
+            sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("spike_stab");
 
             stabPlayed = true;
         }
@@ -1176,9 +1176,9 @@ public class PHPlayerController : MonoBehaviour
 
     public void PlayHurtSfx()
     {
-        GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+        GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
             transform.position, Quaternion.identity);
-        npcGO.GetComponent<SFX_Player>().OnSFXPlay("hurt");
+        sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("hurt");
     }
 
     #endregion
@@ -1191,9 +1191,9 @@ public class PHPlayerController : MonoBehaviour
         // plays the sound only once.
         if (!waterSplashPlayed) 
         {
-            GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+            GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
             transform.position, Quaternion.identity);
-            npcGO.GetComponent<SFX_Player>().OnSFXPlay("water_splash");
+            sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("water_splash");
 
             waterSplashPlayed = true;
             yield return new WaitForSeconds(0.25f);
@@ -1238,9 +1238,9 @@ public class PHPlayerController : MonoBehaviour
 
     public void PlayDashSfx()
     {
-        GameObject npcGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
+        GameObject sfxPlayerGO = Instantiate(Resources.Load<GameObject>("sfx_player"),
             transform.position, Quaternion.identity);
-        npcGO.GetComponent<SFX_Player>().OnSFXPlay("dash");
+        sfxPlayerGO.GetComponent<SFX_Player>().OnSFXPlay("dash");
     }
 
     #endregion
