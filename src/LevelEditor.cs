@@ -330,22 +330,22 @@ public class LevelEditor : MonoBehaviour
 		{
 			// Snaps to the centre of the cell: with tileScale 1 and the origin at 0, x 3.7 gives
 			// 3.5 and z -2.3 gives -2.5, so the column is 3 and the row is 2.
-			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX / activeTileMap.tileScale - offsetX) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale), 0, offsetZ + (Mathf.Floor(_paintZ / activeTileMap.tileScale - offsetZ) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale)), tempTilePrefab.transform.rotation) as GameObject;
+			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX / activeTileMap.tileScale - offsetX) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale), 0, offsetZ + (Mathf.Floor(_paintZ / activeTileMap.tileScale - offsetZ) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale)), tempTilePrefab.transform.rotation);
 		}
 		if (activeTileMap.tileMapOrientation == TileMap.Orientation.Frontal)
 		{
-			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX / activeTileMap.tileScale - offsetX) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale), offsetY + (Mathf.Floor(_paintZ / activeTileMap.tileScale - offsetY) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale), 0), tempTilePrefab.transform.rotation) as GameObject;
+			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX / activeTileMap.tileScale - offsetX) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale), offsetY + (Mathf.Floor(_paintZ / activeTileMap.tileScale - offsetY) * activeTileMap.tileScale) + (0.5f * activeTileMap.tileScale), 0), tempTilePrefab.transform.rotation);
 		}
 
 		// The instance takes the prefab's name, which the lookups for Single tiles and spawn_point
 		// rely on.
 		tempTilePrefabInstance.transform.SetParent(activeTileMap.transform);
-		tempTilePrefabInstance.gameObject.name = tempTilePrefab.name;
+		tempTilePrefabInstance.name = tempTilePrefab.name;
 
 		TileMap.Tile tempTile = new TileMap.Tile();
 
-		tempTile.column = CalculateColumn(tempTilePrefabInstance.gameObject);
-		tempTile.row = CalculateRow(tempTilePrefabInstance.gameObject);
+		tempTile.column = CalculateColumn(tempTilePrefabInstance);
+		tempTile.row = CalculateRow(tempTilePrefabInstance);
 
 		// With chunking on, tiles are grouped under child objects named chunk_<c>_<r> of the
 		// layer; a missing chunk is created at the layer's position and rotation.
@@ -390,7 +390,7 @@ public class LevelEditor : MonoBehaviour
 
 			if (brushManager.activeTileType == TileMap.Tile.TileType.Single && t.tileType == TileMap.Tile.TileType.Single)
 			{
-				if (tempTilePrefabInstance.gameObject.name == t.brushInstanceName.name)
+				if (tempTilePrefabInstance.name == t.brushInstanceName.name)
 				{
 					gateSpawnPointTest = t;
 				}
@@ -414,7 +414,7 @@ public class LevelEditor : MonoBehaviour
 		// Stored data describes the new instance; orientation index 0 is a starting value that
 		// AutoTile overwrites from the neighbours.
 		tempTile.tilePosition = tempTilePrefabInstance.transform.position;
-		tempTile.brushInstanceName = tempTilePrefabInstance.gameObject;
+		tempTile.brushInstanceName = tempTilePrefabInstance;
 		tempTile.tileBrushIndex = brushManager.activeBrush;
 		tempTile.tileType = brushManager.activeTileType;
 		tempTile.tileBrushOrientationIndex = _index;
@@ -446,8 +446,8 @@ public class LevelEditor : MonoBehaviour
 			tempErasePosition.transform.position = new Vector3(offsetX + (Mathf.Floor(_paintX - offsetX)) + 0.5f, offsetY + (Mathf.Floor(_paintZ - offsetY)) + 0.5f, 0);
 		}
 
-		int _column = CalculateColumn(tempErasePosition.gameObject);
-		int _row = CalculateRow(tempErasePosition.gameObject);
+		int _column = CalculateColumn(tempErasePosition);
+		int _row = CalculateRow(tempErasePosition);
 
 		TileMap.Tile tileGridTest = null;
 
@@ -461,16 +461,11 @@ public class LevelEditor : MonoBehaviour
 
 		if (tileGridTest != null)
 		{
-			// The cell is saved before removal so AutoTile can still centre on it after the tile
-			// is gone.
-			int tempCol = tileGridTest.column;
-			int tempRow = tileGridTest.row;
-
 			DestroyImmediate(tileGridTest.brushInstanceName);
 			activeTileMap.tileList.Remove(tileGridTest);
 			if (doAutoTile == true)
 			{
-				AutoTile(tempCol, tempRow);
+				AutoTile(tileGridTest.column, tileGridTest.row);
 			}
 		}
 
@@ -520,18 +515,18 @@ public class LevelEditor : MonoBehaviour
 
 		if (activeTileMap.tileMapOrientation == TileMap.Orientation.Horizontal)
 		{
-			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX - offsetX)) + 0.5f, 0, offsetZ + (Mathf.Floor(_paintZ - offsetZ)) + 0.5f), tempTilePrefab.transform.rotation) as GameObject;
+			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX - offsetX)) + 0.5f, 0, offsetZ + (Mathf.Floor(_paintZ - offsetZ)) + 0.5f), tempTilePrefab.transform.rotation);
 		}
 		if (activeTileMap.tileMapOrientation == TileMap.Orientation.Frontal)
 		{
-			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX - offsetX)) + 0.5f, offsetY + (Mathf.Floor(_paintZ - offsetY)) + 0.5f, 0), tempTilePrefab.transform.rotation) as GameObject;
+			tempTilePrefabInstance = Instantiate(tempTilePrefab, new Vector3(offsetX + (Mathf.Floor(_paintX - offsetX)) + 0.5f, offsetY + (Mathf.Floor(_paintZ - offsetY)) + 0.5f, 0), tempTilePrefab.transform.rotation);
 		}
 
 		tempTilePrefabInstance.transform.SetParent(activeTileMap.transform);
-		tempTilePrefabInstance.gameObject.name = tempTilePrefab.name;
+		tempTilePrefabInstance.name = tempTilePrefab.name;
 
-		tempTile.column = CalculateColumn(tempTilePrefabInstance.gameObject);
-		tempTile.row = CalculateRow(tempTilePrefabInstance.gameObject);
+		tempTile.column = CalculateColumn(tempTilePrefabInstance);
+		tempTile.row = CalculateRow(tempTilePrefabInstance);
 
 		if (activeTileMap.chunkSize > 0)
 		{
@@ -561,7 +556,7 @@ public class LevelEditor : MonoBehaviour
 		}
 
 		tempTile.tilePosition = tempTilePrefabInstance.transform.position;
-		tempTile.brushInstanceName = tempTilePrefabInstance.gameObject;
+		tempTile.brushInstanceName = tempTilePrefabInstance;
 		tempTile.tileBrushOrientationIndex = _index;
 
 	}
@@ -574,10 +569,7 @@ public class LevelEditor : MonoBehaviour
 	{
 		activeTileMap.tileList.Add(tempTile);
 
-		int tempTileColumn = tempTile.column;
-		int tempTileRow = tempTile.row;
-
-		AutoTile(tempTileColumn, tempTileRow);
+		AutoTile(tempTile.column, tempTile.row);
 	}
 
 	/// <summary>
@@ -835,7 +827,7 @@ public class LevelEditor : MonoBehaviour
 
 					activeTileMap.tileList.Add(temptile);
 
-					GameObject tempTilePrefabInstance = Instantiate(temptile.brushInstanceName, temptile.tilePosition, temptile.brushInstanceName.transform.rotation) as GameObject;
+					GameObject tempTilePrefabInstance = Instantiate(temptile.brushInstanceName, temptile.tilePosition, temptile.brushInstanceName.transform.rotation);
 					tempTilePrefabInstance.name = temptile.brushInstanceName.name;
 					temptile.brushInstanceName = tempTilePrefabInstance;
 					tempTilePrefabInstance.transform.SetParent(activeTileMap.gameObject.transform);
@@ -862,11 +854,11 @@ public class LevelEditor : MonoBehaviour
 						row = lvlTile.row,
 						column = lvlTile.column,
 						brushInstanceName = Resources.Load<GameObject>("tiles/" + lvlTile.brushInstanceName)
-					};;
+					};
 
 					newTileMap.GetComponent<TileMap>().tileList.Add(temptile);
 
-					GameObject tempTilePrefabInstance = Instantiate(temptile.brushInstanceName, temptile.tilePosition, temptile.brushInstanceName.transform.rotation) as GameObject;
+					GameObject tempTilePrefabInstance = Instantiate(temptile.brushInstanceName, temptile.tilePosition, temptile.brushInstanceName.transform.rotation);
 					tempTilePrefabInstance.name = temptile.brushInstanceName.name;
 					temptile.brushInstanceName = tempTilePrefabInstance;
 					tempTilePrefabInstance.transform.SetParent(newTileMap.transform);
@@ -1495,7 +1487,7 @@ public class LevelEditor : MonoBehaviour
 
 		OnSaveLevel("PlayTest", "This is playtest", "playtest");
 		PHreferences.instance.SetString("CurrentLevelName", currentLevelName);
-		UnityEngine.SceneManagement.SceneManager.LoadScene("mainmenu");
+		SceneManager.LoadScene("mainmenu");
 	}
 
 	/// <summary>
