@@ -23,7 +23,7 @@ public class GongManager : MonoBehaviour
     /// Best clear time shown in the dialog, in the same tenth-of-a-second units as
     /// GameManager.levelTime; only NextLevel sets it.
     /// </summary>
-    public int bestLevel;
+    public int bestTime;
     /// <summary>
     /// Set only when this run beats the stored score; otherwise it keeps its previous value.
     /// </summary>
@@ -106,10 +106,10 @@ public class GongManager : MonoBehaviour
         SetLevelFinishedAchievements();
 
         // SCORE SYSTEM
-        float levelScoreFloat = 1000 * (1000 / (float) Convert.ToDouble(GameManager.instance.levelTime));
+        float levelScoreFloat = 1000 * (1000 / (float) GameManager.instance.levelTime);
         levelScore = Mathf.FloorToInt(levelScoreFloat);
 
-        // BEST SCORE COMAPARISON
+        // BEST SCORE COMPARISON
         if(levelScore > PHreferences.instance.GetInt(SceneManager.GetActiveScene().name + "score")){
             bestScore = levelScore;
             PHreferences.instance.SetInt(SceneManager.GetActiveScene().name + "score", levelScore);
@@ -118,13 +118,13 @@ public class GongManager : MonoBehaviour
         // BEST TIME COMPARISON
         if(PHreferences.instance.GetInt(SceneManager.GetActiveScene().name + "time") != 0){
             if(currentClearingTime < PHreferences.instance.GetInt(SceneManager.GetActiveScene().name + "time")){
-                bestLevel = currentClearingTime;
+                bestTime = currentClearingTime;
                 PHreferences.instance.SetInt(SceneManager.GetActiveScene().name + "time", GameManager.instance.levelTime);
             }else{
-                bestLevel = PHreferences.instance.GetInt(SceneManager.GetActiveScene().name + "time");
+                bestTime = PHreferences.instance.GetInt(SceneManager.GetActiveScene().name + "time");
             }
         }else{
-            bestLevel = currentClearingTime;
+            bestTime = currentClearingTime;
             PHreferences.instance.SetInt(SceneManager.GetActiveScene().name + "time", GameManager.instance.levelTime);
         }
 
@@ -138,7 +138,7 @@ public class GongManager : MonoBehaviour
 
         GameObject.Find("HUD").GetComponent<HUDManager>().OnNextLevelDialog(
             GameManager.instance.levelTime,
-            bestLevel,
+            bestTime,
             levelScore,
             totalScore
         );
