@@ -65,9 +65,7 @@ public class LocalizationManager : MonoBehaviour
 
     public string SteamDetectLanguage(){
 
-        string language = "en";
-
-        return language;
+        return "en";
 
     }
 }
