@@ -101,27 +101,33 @@ public class Localization : MonoBehaviour
 
 		//Write data
 		for (int i = 0; i < translationItem.Length; i++){//CSV is comma separated "" is needed around the string variables, but we also need to escape those "" too.
-			// The key and each translation are wrapped in double quotes, and a quote inside one is
-			// written twice.
-			csvText += "\"" + translationItem[i].trKey.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].enTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].deTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].esTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].ptTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].itTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].frTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].ruTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].plTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].jpTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].cnTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].tcnTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].rsTranslation.Replace("\"", "\"\"") +"\",\"" +
-			translationItem[i].krTranslation.Replace("\"", "\"\"") +"\"\n";
+			csvText += QuoteCSV(translationItem[i].trKey) + "," +
+			QuoteCSV(translationItem[i].enTranslation) + "," +
+			QuoteCSV(translationItem[i].deTranslation) + "," +
+			QuoteCSV(translationItem[i].esTranslation) + "," +
+			QuoteCSV(translationItem[i].ptTranslation) + "," +
+			QuoteCSV(translationItem[i].itTranslation) + "," +
+			QuoteCSV(translationItem[i].frTranslation) + "," +
+			QuoteCSV(translationItem[i].ruTranslation) + "," +
+			QuoteCSV(translationItem[i].plTranslation) + "," +
+			QuoteCSV(translationItem[i].jpTranslation) + "," +
+			QuoteCSV(translationItem[i].cnTranslation) + "," +
+			QuoteCSV(translationItem[i].tcnTranslation) + "," +
+			QuoteCSV(translationItem[i].rsTranslation) + "," +
+			QuoteCSV(translationItem[i].krTranslation) + "\n";
 		}
 
 		// Overwrites the whole file in UTF-8; in the editor, Application.dataPath points into the
 		// project's Assets folder.
 		File.WriteAllText(Application.dataPath +"/Resources/maddojo_localization.csv", csvText, Encoding.UTF8);
+	}
+
+	/// <summary>
+	/// Wraps one field in double quotes and writes each quote inside it twice, so a comma or a quote
+	/// in a key or translation comes back whole from LoadFromCSV.
+	/// </summary>
+	static string QuoteCSV(string _field){
+		return "\"" + _field.Replace("\"", "\"\"") + "\"";
 	}
 
 	public void LoadFromCSV() { //Load from CSV
